@@ -218,7 +218,7 @@ public class GameTopPanel : TopPanel
                 break;
             }
         }
-
+        levelStats.RecordPizzaSliceCollected(aSlice);
         return (response);
     }
 
