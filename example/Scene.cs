@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class Scene
 {
-	public const string Usage = "commands: moves N | time SECONDS | stars ONE TWO THREE | goal KIND COUNT | start | " +
+	private const string Usage = "commands: moves N | time SECONDS | stars ONE TWO THREE | goal KIND COUNT | start | " +
 		"piece KIND | tile | toast | bottle | slice | move | end | wait SECONDS | pause | resume | input on | input off | " +
 		"score N | addmoves N | addtime SECONDS | bonus | explode | cookie";
 
