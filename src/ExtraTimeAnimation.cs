@@ -32,11 +32,12 @@ public class ExtraTimeAnimation : MonoBehaviour {
 		accumulateInternalSequences.Play();
 		
 		Color initialColor = new Color32(255,255,255,0);
-		// The fade starts at 0.8 + 0.7 * 0.25 = 0.975 s and lasts 0.7 * 0.75 = 0.525 s.
-		TweenParms parms1 = new TweenParms().Prop("color", new Holoville.HOTween.Plugins.Core.PlugColor32(initialColor), false).Delay(0.8f + timeFade*0.25f);
+		// The fade starts at 0.75 + 0.7 * 0.25 = 0.925 s and lasts 0.7 * 0.75 = 0.525 s, so it ends
+		// as the label reaches the timer.
+		TweenParms parms1 = new TweenParms().Prop("color", new Holoville.HOTween.Plugins.Core.PlugColor32(initialColor), false).Delay(0.75f + timeFade*0.25f);
 		HOTween.To(pieceFeedback, timeFade*0.75f, parms1);
 		
-		parms1 = new TweenParms().Prop("localScale", new Vector3(0.1f,0.1f,1.0f), false).Delay(0.8f);
+		parms1 = new TweenParms().Prop("localScale", new Vector3(0.1f,0.1f,1.0f), false).Delay(0.75f);
 		HOTween.To(transform, timeFade, parms1);
 		
 		// Returns 0.7 + 0.6 = 1.3 seconds, which the caller uses as the duration of the timer

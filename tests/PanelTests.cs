@@ -143,8 +143,15 @@ public class PanelTests
 		Assert.Equal("+5", label.GetComponent<TMPro.TextMeshPro>().text);
 		scene.Run("wait 0.5");
 		Assert.True(label.transform.position.y > piece.transform.position.y);
-		Assert.StartsWith("label 0:33 ", Run(scene, "wait 1.1"));
+		// Frame by frame, to see the label as it is when it is destroyed: faded out and shrunk
+		for (int frame = 0; frame < 100 && UnityEngine.Object.FindObjectsOfType<ExtraTimeAnimation>().Any(); frame++)
+		{
+			scene.Run("wait 0.02");
+		}
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<ExtraTimeAnimation>());
+		Assert.Equal(0f, label.GetComponent<TMPro.TextMeshPro>().color.a, 3);
+		Assert.Equal(0.1f, label.transform.localScale.x, 3);
+		Assert.StartsWith("label 0:33 ", Run(scene, "wait 0.2"));
 		Assert.Equal(scene.panel.MoveDisplayPosition().y, label.transform.position.y, 3);
 
 		Piece below = new GameObject("Piece").AddComponent<Piece>();
