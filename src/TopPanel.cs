@@ -345,8 +345,8 @@ public abstract class TopPanel : MonoBehaviour
 
             int minutes = actualDisplayedTime / 60;
             int seconds = actualDisplayedTime % 60;
-            string strMintues = minutes > 0 ? minutes.ToString() : "0";
-            movesLeft.text = strMintues + ":" + seconds.ToString("00");
+            string strMinutes = minutes > 0 ? minutes.ToString() : "0";
+            movesLeft.text = strMinutes + ":" + seconds.ToString("00");
         }
         else
         {
