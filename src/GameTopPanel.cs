@@ -391,12 +391,11 @@ public class GameTopPanel : TopPanel
         int maxIndex = Mathf.Min(6, goals.Count);
         for (int i = 3 ; i < maxIndex ; i++)
         {
-            int amountToMove = newIndices[i];
+            int oldIndex = newIndices[i];
             int nextOrdersIndex = i - 3;
-            // amountToMove is the old goal index moving into upcoming slot i - 3, not a distance.
-            if (amountToMove != i)
+            if (oldIndex != i)
             {
-                if (amountToMove == -1)
+                if (oldIndex == -1)
                 {
                     if (nextOrders[nextOrdersIndex] != null)
                     {
@@ -404,16 +403,16 @@ public class GameTopPanel : TopPanel
                         nextOrders[nextOrdersIndex] = null;
                     }
                 }
-                else if (amountToMove < maxIndex)
+                else if (oldIndex < maxIndex)
                 {
                     if (nextOrders[nextOrdersIndex] != null)
                     {
                         nextOrders[nextOrdersIndex].FadeOut(maxAnimationTime);
                         nextOrders[nextOrdersIndex] = null;
                     }
-                    nextOrders[nextOrdersIndex] = nextOrders[amountToMove - 3];
+                    nextOrders[nextOrdersIndex] = nextOrders[oldIndex - 3];
                     nextOrders[nextOrdersIndex].SlideIntoSpot(nextPlaceholders[i - 3].transform.position, maxAnimationTime);
-                    nextOrders[amountToMove - 3] = null;
+                    nextOrders[oldIndex - 3] = null;
                 }
                 else if (newIndices[i] < goals.Count)
                 {
@@ -424,7 +423,7 @@ public class GameTopPanel : TopPanel
                     }
 
                     nextOrders[nextOrdersIndex] = ((GameObject)Instantiate(nextPlaceholders[i - 3])).GetComponent<UpcomingOrder>();
-                    PrepareOrder(nextOrders[nextOrdersIndex], nextPlaceholders[nextOrdersIndex], (CollectionGoal)goals[amountToMove]);
+                    PrepareOrder(nextOrders[nextOrdersIndex], nextPlaceholders[nextOrdersIndex], (CollectionGoal)goals[oldIndex]);
                     Vector3 pos = nextOrders[i - 3].transform.position;
                     // A new upcoming order starts one slot spacing below its placeholder and fades
                     // upward into place.
