@@ -472,15 +472,13 @@ public class GameTopPanel : TopPanel
             float oppositeWeight = 1 - weight;
             if (orderIndex == 0)
             {
-                Vector3 t = oppositeWeight * orderPlaceholders[0].transform.position + weight * orderPlaceholders[1].transform.position;
-                return t;
+                return oppositeWeight * orderPlaceholders[0].transform.position + weight * orderPlaceholders[1].transform.position;
             }
             else
             {
                 weight = 0.3f;
                 oppositeWeight = 1 - weight;
-                Vector3 t = weight * orderPlaceholders[1].transform.position + oppositeWeight * orderPlaceholders[2].transform.position;
-                return t;
+                return weight * orderPlaceholders[1].transform.position + oppositeWeight * orderPlaceholders[2].transform.position;
             }
         }
         else
