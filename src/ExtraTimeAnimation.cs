@@ -15,10 +15,10 @@ public class ExtraTimeAnimation : MonoBehaviour {
 		TweenParms sequenceParams = new TweenParms();
 		sequenceParams.Prop("localPosition", transform.localPosition + new Vector3(0f, 0.5f, 0f));
 		sequenceParams.Ease(EaseType.EaseOutQuad);
-		Tweener initialScaleTween = HOTween.To(transform, 0.75f, sequenceParams);
+		Tweener riseTween = HOTween.To(transform, 0.75f, sequenceParams);
 
-		Sequence accumulateInternalSequences = new Sequence();
-		accumulateInternalSequences.Append(initialScaleTween);
+		Sequence riseAndMoveSequence = new Sequence();
+		riseAndMoveSequence.Append(riseTween);
 
 		sequenceParams = new TweenParms();
 		sequenceParams.Prop("position", endPosition);
@@ -27,14 +27,14 @@ public class ExtraTimeAnimation : MonoBehaviour {
 		sequenceParams.Ease(EaseType.EaseOutQuad);
 		Tweener moveToTimerTween = HOTween.To(transform, timeFade, sequenceParams);
 
-		accumulateInternalSequences.Append(moveToTimerTween);
+		riseAndMoveSequence.Append(moveToTimerTween);
 
-		accumulateInternalSequences.Play();
+		riseAndMoveSequence.Play();
 		
-		Color initialColor = new Color32(255,255,255,0);
+		Color fadedColor = new Color32(255,255,255,0);
 		// The fade starts at 0.75 + 0.7 * 0.25 = 0.925 s and lasts 0.7 * 0.75 = 0.525 s, so it ends
 		// as the label reaches the timer.
-		TweenParms parms1 = new TweenParms().Prop("color", new Holoville.HOTween.Plugins.Core.PlugColor32(initialColor), false).Delay(0.75f + timeFade*0.25f);
+		TweenParms parms1 = new TweenParms().Prop("color", new Holoville.HOTween.Plugins.Core.PlugColor32(fadedColor), false).Delay(0.75f + timeFade*0.25f);
 		HOTween.To(pieceFeedback, timeFade*0.75f, parms1);
 		
 		parms1 = new TweenParms().Prop("localScale", new Vector3(0.1f,0.1f,1.0f), false).Delay(0.75f);
