@@ -77,8 +77,7 @@ public abstract class TopPanel : MonoBehaviour
     public void ChangeScore(int deltaScore)
     {
         gameController.levelStats.score += deltaScore;
-        float scoreFloat = gameController.levelStats.score;
-        starBar.SetPercentage(scoreFloat / fullPercentage, gameController.levelStats.TentativeNumStars(), true);
+        starBar.SetPercentage(gameController.levelStats.score / fullPercentage, gameController.levelStats.TentativeNumStars(), true);
     }
     
     public void SetInputEnabled(bool isEnabled)
